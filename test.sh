@@ -12,7 +12,7 @@ J=$(mktemp) W= passed=0 failed=0
 sql() { psql -qtA -h 127.0.0.1 -U mf -d mf -c "$1"; }
 table() { sql "SELECT * FROM user_profile ORDER BY profile_id"; }
 call() { curl -s -b $J -c $J -w "$W" $U --data-urlencode "TRANSTYPE=$1" --data-urlencode "$2"; }
-logged() { cat App_Data/ErrorLog.txt 2>/dev/null | grep -c 'MFDataFetcher.aspx SaveProfile'; }
+logged() { cat App_Data/ErrorLog.txt 2>/dev/null | grep -c "MFDataFetcher.aspx ${1:-SaveProfile}"; }
 check() {
     if [ "$2" == "$3" ]; then passed=$((passed + 1)); echo "ok: $1"
     else failed=$((failed + 1)); printf 'FAILED: %s\n got: %s\n want: %s\n' "$1" "$2" "$3"; fi
@@ -24,16 +24,18 @@ INSERT INTO scheme_master VALUES
 (2, 'C3', 1, 1, 1, 1, 1, 'AMC3', 'RTA3', 'G', false, false, 'Y', 'Y', 'Y', 'Growth', '', 1, 'Y', 'Y')"
 
 W='[%{http_code}]'
-check "empty replies: any job unsigned, unknown or missing TRANSTYPE" "$(call SCH 'DATA=A1|1'; call SPROF 'DATA=-1#A#Y#A1'
+check "empty replies: status 500 for any job unsigned, 200 for unknown or missing TRANSTYPE" "$(call SCH 'DATA=A1|1'; call SPROF 'DATA=-1#A#Y#A1'
     call SYSPROF 'DATA=A#A1'; call SEQ 'profid=1'; curl -s -o /dev/null -b $J -c $J "${U%src/*}stubs/SignIn.aspx?UserUniqueId=7&XPlazaGroupId=1"
-    call XYZ 'DATA=A1|1'; curl -s -b $J -w "$W" $U -d 'DATA=A1|1'; table)" "[200][200][200][200][200][200]"
+    call XYZ 'DATA=A1|1'; curl -s -b $J -w "$W" $U -d 'DATA=A1|1'; table)" "[500][500][500][500][200][200]"
 W=
 
 check "SCH returns the scheme's twenty fields" "$(call SCH 'DATA=A1|1'; echo; call SCH 'DATA=B2|2')" \
 "5000|100000|1|1000|AMC1|RTA1|G|No|Yes|Y|Y|N|Growth|15:00|P,R,SIP|False|1000|Y|N|True
 500|5000.50|0.5|99|AMC2|RTA2|D|Yes|No|N|Y|Y|Dividend||P,R,SIP|False|100|N|Y|True"
 
-check "SCH empty: other group, unknown scheme, no exchange" "$(call SCH 'DATA=C3|1'; call SCH 'DATA=Z9|1'; call SCH 'DATA=A1')" ""
+errors=$(logged ProcessRequest)
+check "SCH empty: other group, unknown scheme; no exchange fails and is logged" "$(call SCH 'DATA=C3|1'; call SCH 'DATA=Z9|1'
+    W='[%{http_code}]' call SCH 'DATA=A1'; logged ProcessRequest)" "[500]$((errors + 1))"
 
 check "SPROF saves a new profile, then changes it" "$(call SPROF 'DATA=-1#  growth #Y#A1|B2'; echo; table
     call SPROF 'DATA=1#INCOME#N#C3'; echo; table)" "User Profile saved successfully!

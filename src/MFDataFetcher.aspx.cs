@@ -68,14 +68,16 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            ErrorLog.WriteLog("MFDataFetcher.aspx", "ProcessRequest", GenericConfigManager.EXCEPTION_STACKTRACE_STATUS, ex);
+            Response.StatusCode = 500;
         }
         finally
         {
             // Runs in finally, so the caller always gets a body: the built text, or an empty
-            // string when the type is unknown, a field is missing or anything throws, since the
-            // catch above swallows every exception.
+            // string when the type is unknown, a field is missing or anything throws; the catch
+            // above logs what throws and sets status 500.
             Response.Write(strResponseXML);
             Response.Flush();
             Context.ApplicationInstance.CompleteRequest();
