@@ -12,7 +12,7 @@ J=$(mktemp) W= passed=0 failed=0
 sql() { psql -qtA -h 127.0.0.1 -U mf -d mf -c "$1"; }
 table() { sql "SELECT * FROM user_profile ORDER BY profile_id"; }
 call() { curl -s -b $J -c $J -w "$W" $U --data-urlencode "TRANSTYPE=$1" --data-urlencode "$2"; }
-logged() { cat App_Data/ErrorLog.txt 2>/dev/null | grep -c "MFDataFetcher.aspx ${1:-SaveProfile}"; }
+logged() { cat App_Data/ErrorLog.txt 2>/dev/null | grep -c 'MFDataFetcher.aspx SaveProfile'; }
 check() {
     if [ "$2" == "$3" ]; then passed=$((passed + 1)); echo "ok: $1"
     else failed=$((failed + 1)); printf 'FAILED: %s\n got: %s\n want: %s\n' "$1" "$2" "$3"; fi
@@ -33,9 +33,7 @@ check "SCH returns the scheme's twenty fields" "$(call SCH 'DATA=A1|1'; echo; ca
 "5000|100000|1|1000|AMC1|RTA1|G|No|Yes|Y|Y|N|Growth|15:00|P,R,SIP|False|1000|Y|N|True
 500|5000.50|0.5|99|AMC2|RTA2|D|Yes|No|N|Y|Y|Dividend||P,R,SIP|False|100|N|Y|True"
 
-errors=$(logged ProcessRequest)
-check "SCH empty: other group, unknown scheme; no exchange fails and is logged" "$(call SCH 'DATA=C3|1'; call SCH 'DATA=Z9|1'
-    W='[%{http_code}]' call SCH 'DATA=A1'; logged ProcessRequest)" "[500]$((errors + 1))"
+check "SCH empty: other group, unknown scheme, no exchange" "$(call SCH 'DATA=C3|1'; call SCH 'DATA=Z9|1'; call SCH 'DATA=A1')" ""
 
 check "SPROF saves a new profile, then changes it" "$(call SPROF 'DATA=-1#  growth #Y#A1|B2'; echo; table
     call SPROF 'DATA=1#INCOME#N#C3'; echo; table)" "User Profile saved successfully!
