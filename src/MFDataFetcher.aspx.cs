@@ -30,36 +30,36 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
                     {
                         case "SEQ": //Save Profile Sequence
                             if (oNVC["profid"] != null)
-                                SaveProfSequence(Convert.ToString(oNVC["profid"]));
+                                SaveProfSequence(oNVC["profid"]);
                             break;
                         case "SCH": //Scheme Info
                             if (oNVC["DATA"] != null)
                             {
-                                strDATA = Convert.ToString(oNVC["DATA"]);
+                                strDATA = oNVC["DATA"];
                                 string[] sArray = strDATA.Split('|');
                                 // DATA is "schemeCode|exchangeCode". With no '|' the index 1 read
                                 // throws, and the caller gets an empty reply.
-                                strResponseXML = GetSchemeInfo(Convert.ToString(sArray[0]), Convert.ToString(sArray[1]));
+                                strResponseXML = GetSchemeInfo(sArray[0], sArray[1]);
                             }
                             break;
                         case "SYSPROF": //Save Clone Profile
                             if (oNVC["DATA"] != null)
                             {
-                                strDATA = Convert.ToString(oNVC["DATA"]);
+                                strDATA = oNVC["DATA"];
                                 string[] sArray = strDATA.Split('#');
                                 // DATA is "profileName#schemes". The scheme part is handed whole
                                 // to GetSchemeList, so any '|' in it stays inside that part.
-                                strResponseXML = SaveCloneSystemProfile(Convert.ToString(sArray[0]), Convert.ToString(sArray[1]));
+                                strResponseXML = SaveCloneSystemProfile(sArray[0], sArray[1]);
                             }
                             break;
                         case "SPROF":
                             if (oNVC["DATA"] != null)
                             {
-                                strDATA = Convert.ToString(oNVC["DATA"]);
+                                strDATA = oNVC["DATA"];
                                 string[] sArray = strDATA.Split('#');
                                 // DATA is "profId#name#defaultFlag#schemes". Fewer than four parts
                                 // throws, and the reply is then empty.
-                                strResponseXML = SaveProfile(Convert.ToString(sArray[0]), Convert.ToString(sArray[1]), Convert.ToString(sArray[2]), Convert.ToString(sArray[3]));
+                                strResponseXML = SaveProfile(sArray[0], sArray[1], sArray[2], sArray[3]);
                             }
                             break;
                         default:
@@ -171,7 +171,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
         {
             // Id -1 with both flags "Y" stores a new profile copied from a system profile. The
             // name is upper-cased and trimmed before saving.
-            oResponse = oUserProfile.SaveUserProfile(Convert.ToInt32(SessionManager.GetLoggedinUser.UserUniqueId), strProfName.ToUpper().Trim(), Convert.ToChar("Y"), Convert.ToChar("Y"), strXML, -1);
+            oResponse = oUserProfile.SaveUserProfile(Convert.ToInt32(SessionManager.GetLoggedinUser.UserUniqueId), strProfName.ToUpper().Trim(), 'Y', 'Y', strXML, -1);
         }
         catch (Exception ex)
         {
@@ -204,7 +204,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
             // strDefaultProf must be exactly one character, or Convert.ToChar throws and the save
             // is reported as failed. The id comes from the client, and the system flag is fixed at
             // "N".
-            oResponse = oUserProfile.SaveUserProfile(Convert.ToInt32(SessionManager.GetLoggedinUser.UserUniqueId), strProfName.ToUpper().Trim(), Convert.ToChar(strDefaultProf), Convert.ToChar("N"), strXML, Convert.ToInt32(strProfId));
+            oResponse = oUserProfile.SaveUserProfile(Convert.ToInt32(SessionManager.GetLoggedinUser.UserUniqueId), strProfName.ToUpper().Trim(), Convert.ToChar(strDefaultProf), 'N', strXML, Convert.ToInt32(strProfId));
         }
         catch (Exception ex)
         {
