@@ -158,10 +158,9 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
     {
         string strResponse = string.Empty;
         UserProfile oUserProfile = new UserProfile(SessionManager.GetLoggedinUser.UserInfo.MFConString);
-        List<string> lstScheme = new List<string>();
         // Parsing and XML building sit outside the try, so their exceptions reach ProcessRequest
         // and the reply is empty instead of the error text.
-        lstScheme = oUserProfile.GetSchemeList(strSchemesValue);
+        List<string> lstScheme = oUserProfile.GetSchemeList(strSchemesValue);
         string strXML = oUserProfile.CreateProfileSchemesXML(lstScheme);
 
         // Starts as a fresh response so a throwing save still reaches the status check and gives
@@ -194,8 +193,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
     {
         string strResponse = string.Empty;
         UserProfile oUserProfile = new UserProfile(SessionManager.GetLoggedinUser.UserInfo.MFConString);
-        List<string> lstScheme = new List<string>();
-        lstScheme = oUserProfile.GetSchemeList(strSchemesValue);
+        List<string> lstScheme = oUserProfile.GetSchemeList(strSchemesValue);
         string strXML = oUserProfile.CreateProfileSchemesXML(lstScheme);
 
         GenericResponse oResponse = new GenericResponse();
