@@ -16,7 +16,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
 
     private void ProcessRequest()
     {
-        string strResponseXML = string.Empty;
+        string strResponse = string.Empty;
         try
         {
             NameValueCollection oNVC = FT.RequestManager.GetNameValueCollection();
@@ -39,7 +39,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
                                 string[] sArray = strDATA.Split('|');
                                 // DATA is "schemeCode|exchangeCode". With no '|' the index 1 read
                                 // throws, and the caller gets an empty reply.
-                                strResponseXML = GetSchemeInfo(sArray[0], sArray[1]);
+                                strResponse = GetSchemeInfo(sArray[0], sArray[1]);
                             }
                             break;
                         case "SYSPROF": //Save Clone Profile
@@ -49,7 +49,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
                                 string[] sArray = strDATA.Split('#');
                                 // DATA is "profileName#schemes". The scheme part is handed whole
                                 // to GetSchemeList, so any '|' in it stays inside that part.
-                                strResponseXML = SaveCloneSystemProfile(sArray[0], sArray[1]);
+                                strResponse = SaveCloneSystemProfile(sArray[0], sArray[1]);
                             }
                             break;
                         case "SPROF":
@@ -59,7 +59,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
                                 string[] sArray = strDATA.Split('#');
                                 // DATA is "profId#name#defaultFlag#schemes". Fewer than four parts
                                 // throws, and the reply is then empty.
-                                strResponseXML = SaveProfile(sArray[0], sArray[1], sArray[2], sArray[3]);
+                                strResponse = SaveProfile(sArray[0], sArray[1], sArray[2], sArray[3]);
                             }
                             break;
                         default:
@@ -78,7 +78,7 @@ public partial class MF_MFDataFetcher : System.Web.UI.Page
             // Runs in finally, so the caller always gets a body: the built text, or an empty
             // string when the type is unknown, a field is missing or anything throws; the catch
             // above logs what throws and sets status 500.
-            Response.Write(strResponseXML);
+            Response.Write(strResponse);
             Response.Flush();
             Context.ApplicationInstance.CompleteRequest();
         }
